@@ -77,7 +77,7 @@ public class mainscenecode1 : MonoBehaviour {
 
 		guiStyle.fontSize = 30;
 		guiStyle.alignment = TextAnchor.MiddleRight;
-		guiStyle4 = GUI.skin.textField;
+		guiStyle4 = new GUIStyle (GUI.skin.textField);
 		guiStyle4.fontSize = 30;
 		guiStyle4.alignment = TextAnchor.MiddleLeft;
 		guiStyle4.hover.textColor = pubvar.mycolor6;
@@ -104,7 +104,7 @@ public class mainscenecode1 : MonoBehaviour {
 		pubvar.atxt3 = GUI.TextField (new Rect (pubvar.deltaW + 510, 512, 281, 52), pubvar.atxt3, guiStyle4);
 
 
-		guiStyle3 = GUI.skin.button;
+		guiStyle3 = new GUIStyle (GUI.skin.button);
 		guiStyle3.fontSize = 30;
 		guiStyle3.alignment = TextAnchor.MiddleCenter;
 

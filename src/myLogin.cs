@@ -50,8 +50,8 @@ public class myLogin  {
 			WWW www3 = new WWW(pubvar.LoginURL,form3);	//chk invi. email
 			yield return www3;
 			DBreturnInvigilator = www3.text;
-			if (DBreturnInvigilator[0]=='-') {
-				if (DBreturnInvigilator[1]=='5') {
+			if (DBreturnInvigilator.Length == 0 || DBreturnInvigilator[0]=='-') {
+				if (DBreturnInvigilator.Length > 1 && DBreturnInvigilator[1]=='5') {
 					pubvar.myMsg = pubvar.StrTable[172];
 				} else {
 					pubvar.myMsg = pubvar.StrTable[15];
@@ -64,8 +64,9 @@ public class myLogin  {
 			WWW www2a = new WWW(pubvar.getCertURL,form2);
 			yield return www2a;
 			DBreturnGetCertStr = www2a.text;
-			if (DBreturnGetCertStr[0]=='-') {
+			if (DBreturnGetCertStr.Length == 0 || DBreturnGetCertStr[0]=='-') {
 				pubvar.myMsg = pubvar.StrTable[15];
+				yield break;
 			} else {
 				DBreturnGetCertStr = DBreturnGetCertStr.Substring(2,DBreturnGetCertStr.Length-4);
 				rntCert = DBreturnGetCertStr.Split(",".ToCharArray());
@@ -91,17 +92,22 @@ public class myLogin  {
 		yield return www;			//check pwd
 		if (www.error != null) {
 			pubvar.myMsg = pubvar.StrTable [71];
+			yield break;
 		}
 
 		yield return www2;
+		if (www2.error != null) {
+			pubvar.myMsg = pubvar.StrTable [71];
+			yield break;
+		}
 		DBreturnStr = www.text;
 		DBreturnStr2 = www2.text;
 
 		pubvar.myServerDate = DBreturnStr2.Substring (0, 8);
 		pubvar.myServerTime = DBreturnStr2.Substring(9,2) + ":" + DBreturnStr2.Substring(11,2) + ":" + DBreturnStr2.Substring(13,2);
 
-		if (DBreturnStr[0]=='-') {
-			if (DBreturnStr [1] == '5') {
+		if (DBreturnStr.Length == 0 || DBreturnStr[0]=='-') {
+			if (DBreturnStr.Length > 1 && DBreturnStr [1] == '5') {
 				pubvar.myMsg = pubvar.StrTable[16];
 			} else {
 				pubvar.myMsg = pubvar.StrTable[15];

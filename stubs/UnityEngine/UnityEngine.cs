@@ -187,6 +187,8 @@ namespace UnityEngine {
 	public class GUIStyleState {
 		public Texture2D background;
 		public Color textColor;
+
+		internal GUIStyleState Copy () { return (GUIStyleState)MemberwiseClone (); }
 	}
 
 	public class GUIStyle {
@@ -195,6 +197,18 @@ namespace UnityEngine {
 		public TextAnchor alignment;
 		public bool wordWrap;
 		public Vector2 contentOffset;
+
+		public GUIStyle () { }
+
+		public GUIStyle (GUIStyle other) {
+			normal = other.normal.Copy ();
+			hover = other.hover.Copy ();
+			active = other.active.Copy ();
+			fontSize = other.fontSize;
+			alignment = other.alignment;
+			wordWrap = other.wordWrap;
+			contentOffset = other.contentOffset;
+		}
 	}
 
 	public class GUISkin : Object {
