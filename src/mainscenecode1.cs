@@ -3,7 +3,7 @@ using System;
 
 public class mainscenecode1 : MonoBehaviour {
 
-	private Int32 tmpTogg;
+	private Int32 savePwd;
 	private myLogin xlogin = new myLogin ();
 	private pubvar xxx = new pubvar ();
 
@@ -14,10 +14,10 @@ public class mainscenecode1 : MonoBehaviour {
 	public Texture2D emailTexture;
 	public Texture2D pwdTexture;
 
-	private GUIStyle guiStyle = new GUIStyle(); 
+	private GUIStyle labelStyle = new GUIStyle(); 
 	private GUIStyle guiStyle2 = new GUIStyle();
-	private GUIStyle guiStyle3 = new GUIStyle();
-	private GUIStyle guiStyle4 = new GUIStyle();
+	private GUIStyle buttonStyle = new GUIStyle();
+	private GUIStyle fieldStyle = new GUIStyle();
 
 
 	void Start () {
@@ -29,20 +29,20 @@ public class mainscenecode1 : MonoBehaviour {
 		pubvar.xmode = 0;
 		pubvar.stringOfEmail = PlayerPrefs.GetString ("PlayerEmail");
 		pubvar.stringOfPwd = PlayerPrefs.GetString ("stringOfPwd");
-		tmpTogg = 0;
+		savePwd = 0;
 		pubvar.aa1 = xxx.MakeTex (2, 2, new Color32 (0xc8, 0xc8, 0xc8, 0xff));
 		pubvar.aa2 = xxx.MakeTex (2, 2, new Color32 (0xf3, 0xf6, 0xfa, 0xff));
 		pubvar.aa3 = xxx.MakeTex (2, 2, new Color32 (0xe3, 0xee, 0xfc, 0xff));
 		pubvar.aa4 = xxx.MakeTex (2, 2, new Color32 (0xec, 0xe6, 0xde, 0xff));
 		pubvar.aa5 = xxx.MakeTex (2, 2, new Color32 (0xf2, 0xf2, 0xf2, 0xff));
 		pubvar.aa6 = xxx.MakeTex (2, 2, new Color (0f, 1.0f, 0f, 0.5f));
-		guiStyle4.normal.background = pubvar.aa4;
-		guiStyle4.hover.background = pubvar.aa5;
-		guiStyle4.active.background = pubvar.aa3;
+		fieldStyle.normal.background = pubvar.aa4;
+		fieldStyle.hover.background = pubvar.aa5;
+		fieldStyle.active.background = pubvar.aa3;
 
-		Vector2 tmp1 = testGUIskin.customStyles [0].contentOffset;
-		tmp1.x = 50;
-		testGUIskin.customStyles [0].contentOffset = tmp1;
+		Vector2 offset = testGUIskin.customStyles [0].contentOffset;
+		offset.x = 50;
+		testGUIskin.customStyles [0].contentOffset = offset;
 	}
 
 	void OnApplicationQuit(){
@@ -69,49 +69,49 @@ public class mainscenecode1 : MonoBehaviour {
 			StartCoroutine (PlaySingleSound ());
 		}
 
-		guiStyle.fontSize = 24;
-		guiStyle.alignment = TextAnchor.MiddleCenter;
-		guiStyle.wordWrap = true;
-		guiStyle.normal.textColor = pubvar.myBlue;
-		GUI.Label (new Rect (pubvar.deltaW + 270, 90, 600, 100), pubvar.myTitle + pubvar.StrTable [57], guiStyle);
+		labelStyle.fontSize = 24;
+		labelStyle.alignment = TextAnchor.MiddleCenter;
+		labelStyle.wordWrap = true;
+		labelStyle.normal.textColor = pubvar.myBlue;
+		GUI.Label (new Rect (pubvar.deltaW + 270, 90, 600, 100), pubvar.myTitle + pubvar.StrTable [57], labelStyle);
 
-		guiStyle.fontSize = 30;
-		guiStyle.alignment = TextAnchor.MiddleRight;
-		guiStyle4 = new GUIStyle (GUI.skin.textField);
-		guiStyle4.fontSize = 30;
-		guiStyle4.alignment = TextAnchor.MiddleLeft;
-		guiStyle4.hover.textColor = pubvar.mycolor6;
+		labelStyle.fontSize = 30;
+		labelStyle.alignment = TextAnchor.MiddleRight;
+		fieldStyle = new GUIStyle (GUI.skin.textField);
+		fieldStyle.fontSize = 30;
+		fieldStyle.alignment = TextAnchor.MiddleLeft;
+		fieldStyle.hover.textColor = pubvar.mycolor6;
 
-		pubvar.stringOfEmail = GUI.TextField (new Rect (pubvar.deltaW + 332, 205, 459, 52), pubvar.stringOfEmail, guiStyle4);
-		pubvar.stringOfPwd = GUI.PasswordField (new Rect (pubvar.deltaW + 332, 279, 459, 52), pubvar.stringOfPwd, '*', 40, guiStyle4);
+		pubvar.stringOfEmail = GUI.TextField (new Rect (pubvar.deltaW + 332, 205, 459, 52), pubvar.stringOfEmail, fieldStyle);
+		pubvar.stringOfPwd = GUI.PasswordField (new Rect (pubvar.deltaW + 332, 279, 459, 52), pubvar.stringOfPwd, '*', 40, fieldStyle);
 
-		guiStyle.fontSize = 18;
-		guiStyle.wordWrap = true;
-		guiStyle.alignment = TextAnchor.MiddleCenter;
-		guiStyle.normal.textColor = pubvar.myBlue;
-		GUI.Label (new Rect (pubvar.deltaW, 338, pubvar.baseW, 35), pubvar.myMsg, guiStyle);
+		labelStyle.fontSize = 18;
+		labelStyle.wordWrap = true;
+		labelStyle.alignment = TextAnchor.MiddleCenter;
+		labelStyle.normal.textColor = pubvar.myBlue;
+		GUI.Label (new Rect (pubvar.deltaW, 338, pubvar.baseW, 35), pubvar.myMsg, labelStyle);
 
-		guiStyle.fontSize = 30;
-		guiStyle.normal.textColor = pubvar.mycolor6;
-		guiStyle.alignment = TextAnchor.MiddleLeft;
+		labelStyle.fontSize = 30;
+		labelStyle.normal.textColor = pubvar.mycolor6;
+		labelStyle.alignment = TextAnchor.MiddleLeft;
 
-		GUI.Label (new Rect (pubvar.deltaW + 275, 394, 180, 35), pubvar.StrTable [3], guiStyle);
-		GUI.Label (new Rect (pubvar.deltaW + 275, 458, 180, 35), pubvar.StrTable [4], guiStyle);
-		GUI.Label (new Rect (pubvar.deltaW + 275, 522, 240, 35), pubvar.StrTable [5], guiStyle);
+		GUI.Label (new Rect (pubvar.deltaW + 275, 394, 180, 35), pubvar.StrTable [3], labelStyle);
+		GUI.Label (new Rect (pubvar.deltaW + 275, 458, 180, 35), pubvar.StrTable [4], labelStyle);
+		GUI.Label (new Rect (pubvar.deltaW + 275, 522, 240, 35), pubvar.StrTable [5], labelStyle);
 
-		pubvar.atxt1 = GUI.TextField (new Rect (pubvar.deltaW + 375, 384, 415, 52), pubvar.atxt1, guiStyle4);
-		pubvar.atxt2 = GUI.TextField (new Rect (pubvar.deltaW + 435, 449, 355, 52), pubvar.atxt2, guiStyle4);
-		pubvar.atxt3 = GUI.TextField (new Rect (pubvar.deltaW + 510, 512, 281, 52), pubvar.atxt3, guiStyle4);
+		pubvar.atxt1 = GUI.TextField (new Rect (pubvar.deltaW + 375, 384, 415, 52), pubvar.atxt1, fieldStyle);
+		pubvar.atxt2 = GUI.TextField (new Rect (pubvar.deltaW + 435, 449, 355, 52), pubvar.atxt2, fieldStyle);
+		pubvar.atxt3 = GUI.TextField (new Rect (pubvar.deltaW + 510, 512, 281, 52), pubvar.atxt3, fieldStyle);
 
 
-		guiStyle3 = new GUIStyle (GUI.skin.button);
-		guiStyle3.fontSize = 30;
-		guiStyle3.alignment = TextAnchor.MiddleCenter;
+		buttonStyle = new GUIStyle (GUI.skin.button);
+		buttonStyle.fontSize = 30;
+		buttonStyle.alignment = TextAnchor.MiddleCenter;
 
-		if (GUI.Button (new Rect (pubvar.deltaW + 90, 600, 200, 50), pubvar.StrTable [8], guiStyle3)) {
+		if (GUI.Button (new Rect (pubvar.deltaW + 90, 600, 200, 50), pubvar.StrTable [8], buttonStyle)) {
 			PlayerPrefs.SetString ("PlayerEmail", pubvar.stringOfEmail);
-			PlayerPrefs.SetInt ("SavePwd", tmpTogg);
-			if (tmpTogg != 0) {
+			PlayerPrefs.SetInt ("SavePwd", savePwd);
+			if (savePwd != 0) {
 				PlayerPrefs.SetString ("stringOfPwd", pubvar.stringOfPwd);
 			} else {
 				PlayerPrefs.DeleteKey ("stringOfPwd");
@@ -125,15 +125,15 @@ public class mainscenecode1 : MonoBehaviour {
 				StartCoroutine (xlogin.LoginToDB (pubvar.stringOfEmail));
 			}
 		}
-		guiStyle3.fontSize = 22;
-		if (GUI.Button (new Rect (pubvar.deltaW + 305, 600, 200, 50), pubvar.StrTable [171], guiStyle3)) {
+		buttonStyle.fontSize = 22;
+		if (GUI.Button (new Rect (pubvar.deltaW + 305, 600, 200, 50), pubvar.StrTable [171], buttonStyle)) {
 			Application.OpenURL (pubvar.HelpBaseAddr);
 		}
-		guiStyle3.fontSize = 30;
-		if (GUI.Button (new Rect (pubvar.deltaW + 519, 600, 200, 50), pubvar.StrTable [9], guiStyle3)) {
+		buttonStyle.fontSize = 30;
+		if (GUI.Button (new Rect (pubvar.deltaW + 519, 600, 200, 50), pubvar.StrTable [9], buttonStyle)) {
 			Application.LoadLevel ("CopyrightScene");
 		}
-		if (GUI.Button (new Rect (pubvar.deltaW + 734, 600, 200, 50), pubvar.StrTable [10], guiStyle3)) {
+		if (GUI.Button (new Rect (pubvar.deltaW + 734, 600, 200, 50), pubvar.StrTable [10], buttonStyle)) {
 			Application.OpenURL (pubvar.serverBaseAddr);
 		}
 
@@ -141,10 +141,10 @@ public class mainscenecode1 : MonoBehaviour {
 		string foot = "Copyright © 2013~" + pubvar.VerStr.Substring (8, 4) + " All rights reserved." + "\n" +
 		              pubvar.myCmpNm + "(Sample Education Services) Inc." + "\n" +
 		              pubvar.VerStr;
-		guiStyle.normal.textColor = pubvar.mycolor7;
-		guiStyle.fontSize = 20;
-		guiStyle.alignment = TextAnchor.MiddleCenter;
-		GUI.Label (new Rect (0, 680, pubvar.myScreenW, 90), foot, guiStyle);
+		labelStyle.normal.textColor = pubvar.mycolor7;
+		labelStyle.fontSize = 20;
+		labelStyle.alignment = TextAnchor.MiddleCenter;
+		GUI.Label (new Rect (0, 680, pubvar.myScreenW, 90), foot, labelStyle);
 
 	}
 
