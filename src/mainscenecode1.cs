@@ -186,8 +186,7 @@ public class mainscenecode1 : MonoBehaviour {
 	}
 
 	System.Collections.IEnumerator PlaySingleSound(){
-		AudioSource yaudio = GetComponent<AudioSource>();
-		yaudio = (AudioSource)gameObject.AddComponent ("AudioSource");
+		AudioSource yaudio = (AudioSource)gameObject.AddComponent ("AudioSource");
 		string soundFile = "How are you doing today";
 
 		yaudio.clip = Resources.Load("voices/" + soundFile)as AudioClip;

@@ -52,7 +52,6 @@ namespace UnityEngine {
 
 	public class Component : Object {
 		public GameObject gameObject { get; internal set; }
-		public T GetComponent<T> () { return gameObject.GetComponent<T> (); }
 	}
 
 	public class MonoBehaviour : Component {
