@@ -7,10 +7,6 @@ using System.Collections.Generic;
 public class myLogin  {
 
 	public string inputUserName;
-	private static Dictionary<string, int> ai;
-	private static Dictionary<string, int> aj;
-	private static Dictionary<string, int> ak;
-	private static Dictionary<string, int> al;
 
 	private string DBreturnStr = String.Empty;
 	private string DBreturnStr2 = String.Empty;
